@@ -228,6 +228,7 @@ namespace OBTAVEL.Video
                 else
                 {
                     Debug.LogError($"{log_prefix}Play video skipped because Asset Bundle Storage disabled in OBTAVEL Settings.");
+                    nextVideo = null;
                     return;
                 }
             }

@@ -112,6 +112,15 @@ namespace OBTAVEL.Video
             player.audioOutputMode = VideoAudioOutputMode.None;
         }
 
+        private void OnVideoComplited(VideoPlayer source)
+        {
+            float posFix = -(middleSize / 2 + 5);
+            DOTween.Sequence()
+                .Join(skipBtnRect.DOAnchorPos(new Vector2(posFix, posFix), 0.5f))
+                .Join(skipBtnRect.DOSizeDelta(new Vector2(middleSize, middleSize), 0.5f))
+                .Join(restartBtnRect.DOSizeDelta(new Vector2(middleSize, middleSize), 0.5f));
+        }
+
         public void RestartVideo()
         {
             float posFix = -55;

@@ -1,0 +1,40 @@
+using OBTAVEL.ADS.Core;
+using OBTAVEL.SceneManagement;
+using UnityEngine.SceneManagement;
+
+namespace OBTAVEL.ADS.Core
+{
+    public enum AdPosition { BottomBanner, TopBanner }
+}
+
+namespace OBTAVEL.ADS
+{
+    // No ad network is rebuilt: the banner's state is all that is kept.
+    public class SmallBannerAdLifecycle : IFadeCallbackReceiver
+    {
+        public bool shown;
+        public AdPosition position;
+        private Scene overriddenScene;
+        private bool overriddenShow;
+
+        public void OverrideSettings(bool show, AdPosition position, string placement)
+        {
+            overriddenScene = SceneManager.GetActiveScene();
+            overriddenShow = show;
+            this.position = position;
+        }
+
+        void IFadeCallbackReceiver.OnScreenBeganToGetDark()
+        {
+            shown = false;
+        }
+
+        void IFadeCallbackReceiver.OnScreenBecameFullyVisible()
+        {
+            bool overridden = overriddenScene == SceneManager.GetActiveScene();
+            shown = !overridden || overriddenShow;
+            if (!overridden)
+                position = AdPosition.BottomBanner;
+        }
+    }
+}
