@@ -141,7 +141,7 @@ namespace OBTAVEL.Tests
             Assert.NotEqual(SleepTimeout.NeverSleep, Screen.sleepTimeout);
             Game.Run(() => Scene == "Menu" && Game.Switched());
             Assert.Contains("Info of Video are not found", log.ToString());
-            Assert.True(Game.banner.shown);
+            Assert.True(Game.banner.shown && Scene == "Menu");
             Assert.NotNull(Play(Intro()));
         }
     }
