@@ -13,7 +13,6 @@ namespace OBTAVEL.ADS
     public class SmallBannerAdLifecycle : IFadeCallbackReceiver
     {
         public bool shown;
-        public AdPosition position;
         private Scene overriddenScene;
         private bool overriddenShow;
 
@@ -21,7 +20,6 @@ namespace OBTAVEL.ADS
         {
             overriddenScene = SceneManager.GetActiveScene();
             overriddenShow = show;
-            this.position = position;
         }
 
         void IFadeCallbackReceiver.OnScreenBeganToGetDark()
@@ -31,10 +29,7 @@ namespace OBTAVEL.ADS
 
         void IFadeCallbackReceiver.OnScreenBecameFullyVisible()
         {
-            bool overridden = overriddenScene == SceneManager.GetActiveScene();
-            shown = !overridden || overriddenShow;
-            if (!overridden)
-                position = AdPosition.BottomBanner;
+            shown = overriddenScene != SceneManager.GetActiveScene() || overriddenShow;
         }
     }
 }
