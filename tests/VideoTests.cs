@@ -137,7 +137,7 @@ namespace OBTAVEL.Tests
             Assert.Equal((new Vector2(100, 100), new Vector2(-55, -55)), (skip.sizeDelta, skip.anchoredPosition));
             Assert.True(AudioControllerBase.GetGroup(2).IsMuted());
             Game.playback.SkipVideo();
-            Assert.False(player.isPlaying || AudioControllerBase.GetGroup(2).IsMuted());
+            Assert.False(player.isPlaying || Fx.sources.Last().isPlaying || AudioControllerBase.GetGroup(2).IsMuted());
             Assert.NotEqual(SleepTimeout.NeverSleep, Screen.sleepTimeout);
             Game.Run(() => Scene == "Menu" && Game.Switched());
             Assert.Contains("Info of Video are not found", log.ToString());

@@ -46,6 +46,7 @@ namespace OBTAVEL.Audio
     public class AudioHandler
     {
         private readonly AudioClip clip;
+        private AudioSource source;
         private int group;
         private float volume = 1f;
 
@@ -68,12 +69,14 @@ namespace OBTAVEL.Audio
             if (!clip)
                 return;
             AudioStreamContainer container = AudioControllerBase.GetGroup(group);
-            AudioSource source = new GameObject(clip.name).AddComponent<AudioSource>();
+            source = new GameObject(clip.name).AddComponent<AudioSource>();
             source.clip = clip;
             source.volume = volume * container.VolumeMultiplierForStreams();
             source.mute = container.IsMuted();
             container.sources.Add(source);
             source.Play();
         }
+
+        public void Stop() => source?.Stop();
     }
 }

@@ -140,6 +140,7 @@ namespace OBTAVEL.Video
         public void SkipVideo()
         {
             player.Stop();
+            audioInfo?.Stop();
             AudioControllerBase.GetGroup(2).Mute(false);
             Screen.sleepTimeout = lastSleepTimeout;
             SceneLoaderBase.SwitchToScene(VideoHandler.nextVideo.nextScene);
