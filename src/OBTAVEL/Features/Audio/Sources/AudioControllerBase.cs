@@ -23,7 +23,7 @@ namespace OBTAVEL.Audio
         public static void StopSound(string name)
         {
             foreach (AudioStreamContainer container in groups)
-                container.sources.FindAll(source => source.clip.name == name).ForEach(source => source.Stop());
+                container.sources.FindAll(source => source && source.clip.name == name).ForEach(source => source.Stop());
         }
     }
 
@@ -39,7 +39,7 @@ namespace OBTAVEL.Audio
         public void Mute(bool mute)
         {
             muted = mute;
-            sources.FindAll(source => source.isPlaying).ForEach(source => source.mute = mute);
+            sources.FindAll(source => source && source.isPlaying).ForEach(source => source.mute = mute);
         }
     }
 
