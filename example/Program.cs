@@ -87,7 +87,7 @@ namespace OBTAVEL.Example
                 if (args.Length > 1)
                     video.Audio(args[1]);
             }
-            catch (ArgumentException e)
+            catch (SystemException e)
             {
                 Console.WriteLine(e.Message);
                 return 1;
