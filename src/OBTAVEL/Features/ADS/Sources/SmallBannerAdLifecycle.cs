@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 
 namespace OBTAVEL.ADS.Core
 {
-    public enum AdPosition { BottomBanner, TopBanner }
+    public enum AdPosition { BottomBanner }
 }
 
 namespace OBTAVEL.ADS
