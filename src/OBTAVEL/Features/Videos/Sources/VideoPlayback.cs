@@ -42,7 +42,7 @@ namespace OBTAVEL.Video
                     break;
                 case VideoMode.LocalPath:
                     player.source = VideoSource.Url;
-                    if (Path.IsPathRooted(info.videoSource))
+                    if (Path.IsPathRooted(info.videoSource) || info.videoSource.StartsWith(Application.streamingAssetsPath))
                     {
                         player.url = info.videoSource;
                     }
