@@ -61,6 +61,7 @@ namespace OBTAVEL.Tests
             Assert.Equal("intro", Play(Menu().Video(0, "intro")).clip.name);
             Dispose();
             Assert.Throws<ArgumentOutOfRangeException>(() => Menu().Video(1, "intro"));
+            Assert.Equal(1, Program.Main(new[] { "x:0" }));
             Assert.Null(Play(Menu().Video(0, "lost")));
             OBTAVELSettings.settings.asset_bundles = new[] { "gone" };
             Assert.Null(Play(Menu().Video(0, "intro")));
