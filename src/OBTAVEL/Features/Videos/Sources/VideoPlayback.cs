@@ -72,8 +72,7 @@ namespace OBTAVEL.Video
 
             lastSleepTimeout = Screen.sleepTimeout;
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
-            var smBanLifecycle = ServiceFade.FindReceiver<SmallBannerAdLifecycle>();
-            smBanLifecycle?.OverrideSettings(false, AdPosition.BottomBanner, null);
+            ServiceFade.FindReceiver<SmallBannerAdLifecycle>()?.OverrideSettings(false, AdPosition.BottomBanner, null);
             if (SceneLoaderBase.GetTransitionHandler() != null)
                 SceneLoaderBase.GetTransitionHandler().FadeOutDuration(0);
             ServiceFade.AddReceiver(this);
