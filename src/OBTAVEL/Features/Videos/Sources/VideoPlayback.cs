@@ -122,7 +122,7 @@ namespace OBTAVEL.Video
 
         public void RestartVideo()
         {
-            float posFix = -55;
+            float posFix = -(normalSize / 2 + 5);
             DOTween.Sequence()
                 .Join(skipBtnRect.DOAnchorPos(new Vector2(posFix, posFix), 0.5f))
                 .Join(skipBtnRect.DOSizeDelta(new Vector2(normalSize, normalSize), 0.5f))
